@@ -162,17 +162,17 @@ namespace ClipperTwo
                     DA.SetData(2, "Success");
                     break;
 
-                case Clipper2Lib.TriangulateResult.failure:
+                case Clipper2Lib.TriangulateResult.fail:
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Triangulation failed.");
                     DA.SetData(2, "Failed");
                     break;
 
-                case Clipper2Lib.TriangulateResult.no_polygons:
+                case Clipper2Lib.TriangulateResult.noPolygons:
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No polygons found to triangulate.");
                     DA.SetData(2, "No Polygons");
                     break;
 
-                case Clipper2Lib.TriangulateResult.paths_intersect:
+                case Clipper2Lib.TriangulateResult.pathsIntersect:
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input paths intersect - cannot triangulate.");
                     DA.SetData(2, "Paths Intersect");
                     break;
