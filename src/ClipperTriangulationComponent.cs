@@ -137,7 +137,7 @@ namespace ClipperTwo
 
             // The subject/clip split has no meaning for triangulation, so both groups are merged
             // into one path set.
-            var (subject, clip) = Converter.ConvertPolylinesA2(inputCurves);
+            var (subject, clip) = Converter.ConvertPolylines(inputCurves);
 
             // Combine all polygons
             var allPaths = new Clipper2Lib.PathsD();

@@ -7,7 +7,7 @@ namespace ClipperTwo
     public static class Converter
     {
         // Each polyline becomes a subject path of its x and y; the clip set stays empty.
-        public static (PathsD subject, PathsD clip) ConvertPolylinesA2(List<Curve> curves)
+        public static (PathsD subject, PathsD clip) ConvertPolylines(List<Curve> curves)
         {
             var subject = new PathsD();
             foreach (var curve in curves)
