@@ -25,7 +25,7 @@ namespace ClipperTwo
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             base.AppendAdditionalMenuItems(menu);
-            GH_DocumentObject.Menu_AppendSeparator(menu as ToolStrip);
+            GH_DocumentObject.Menu_AppendSeparator(menu);
 
             var precisionPanel = new TableLayoutPanel
             {

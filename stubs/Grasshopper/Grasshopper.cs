@@ -64,9 +64,9 @@ namespace Grasshopper.Kernel
 
     public abstract class GH_DocumentObject
     {
-        public static void Menu_AppendSeparator(ToolStrip? menu)
+        public static void Menu_AppendSeparator(ToolStrip menu)
         {
-            menu?.Items.Add(new ToolStripSeparator());
+            menu.Items.Add(new ToolStripSeparator());
         }
 
         public static void Menu_AppendCustomItem(ToolStripDropDown menu, Control control)
