@@ -213,7 +213,7 @@ namespace ClipperTwo
                     var p = triangle[i];
                     var pt = new Point3d(p.x, p.y, 0);
                     triangleCurve.Add(pt);
-                    ValueTuple<double, double> key = (p.x, p.y);
+                    var key = (p.x, p.y);
 
                     if (!vertexMap.TryGetValue(key, out int index))
                     {
